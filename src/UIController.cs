@@ -675,8 +675,7 @@ public class UIController : MonoBehaviour {
             Storage.Save("vibration", Storage.vibration == 1 ? 0 : 1);
             GameController.instance.Vibrate();
         }
-        // The icon shows when the stored vibration value is 1, while the sound icon shows on 0.
-        vibrationOff.SetActive(PlayerPrefs.GetInt("vibration", 1) == 1);
+        vibrationOff.SetActive(PlayerPrefs.GetInt("vibration", 1) == 0);
     }
 
     public void GameoverToMenu () {

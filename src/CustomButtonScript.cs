@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+public class CustomButtonScript : MonoBehaviour, IPointerClickHandler {
+    public UnityEvent onClick = new UnityEvent();
+
+    public void OnPointerClick (PointerEventData eventData) {
+        onClick.Invoke();
+    }
+}
