@@ -157,6 +157,7 @@ public class JobTests : GameTest {
         Assert.Equal("ball2", Game.ball.defaultTex.name);
         Assert.Equal("ball2", UI.logoBall.GetComponent<MeshRenderer>().sharedMaterial.name);
         Assert.True(UI.shopController.ballsTab.transform.GetChild(1).GetChild(1).gameObject.activeSelf);
+        Assert.False(UI.shopController.ballsTab.transform.GetChild(0).GetChild(1).gameObject.activeSelf);
 
         Run("call UIController ShopHoopsTab");
         Assert.True(UI.shopController.hoopsTab.activeSelf);
