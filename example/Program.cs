@@ -128,7 +128,8 @@ public static class Host {
     }
 
     /// <summary>
-    /// Prints an active object with what it shows, then its active children, indented.
+    /// Prints an active object with what it shows and where it moved, turned or was scaled, then
+    /// its active children, indented.
     /// </summary>
     private static void Show (Transform t, string indent) {
         if (!t.gameObject.activeSelf) {
@@ -149,6 +150,9 @@ public static class Host {
         }
         if (t.position.sqrMagnitude > 0.0001f) {
             line += " at " + t.position;
+        }
+        if (t.localRotation.eulerAngles.sqrMagnitude > 0.0001f) {
+            line += " turned " + t.localRotation.eulerAngles;
         }
         if ((t.localScale - Vector3.one).sqrMagnitude > 0.0001f) {
             line += " scale " + t.localScale;
