@@ -26,10 +26,6 @@ namespace UnityEngine {
             }
             return null;
         }
-
-        public override string ToString() {
-            return name;
-        }
     }
 
     public sealed class HideInInspector : System.Attribute {
@@ -260,7 +256,6 @@ namespace UnityEngine {
     public class Component : Object {
         public GameObject gameObject { get; internal set; }
         public Transform transform { get { return gameObject.transform; } }
-        public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
         public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
 
         public T GetComponent<T>() {
@@ -276,10 +271,7 @@ namespace UnityEngine {
         }
     }
 
-    public class Behaviour : Component {
-    }
-
-    public class MonoBehaviour : Behaviour {
+    public class MonoBehaviour : Component {
         internal bool awoken, started;
     }
 
