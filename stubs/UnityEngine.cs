@@ -67,7 +67,7 @@ namespace UnityEngine {
             Input.mousePressed = false;
         }
 
-        internal static bool Call(MonoBehaviour b, string method, params object[] args) {
+        internal static void Call(MonoBehaviour b, string method, params object[] args) {
             string key = b.GetType().FullName + "." + method;
             MethodInfo info;
             if (!methods.TryGetValue(key, out info)) {
@@ -75,14 +75,13 @@ namespace UnityEngine {
                 methods[key] = info;
             }
             if (info == null) {
-                return false;
+                return;
             }
             try {
                 info.Invoke(b, info.GetParameters().Length == 0 ? null : args);
             } catch (TargetInvocationException e) {
                 System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
             }
-            return true;
         }
 
         /// <summary>
