@@ -61,6 +61,14 @@ public abstract class GameTest : IDisposable {
         Run("ball Miss", "wait 5.5");
     }
 
+    protected static void UnlockAll () {
+        foreach (GameObject[] items in new GameObject[][] { UI.shopController.balls, UI.shopController.hoops, UI.shopController.nets }) {
+            foreach (GameObject item in items) {
+                UI.shopController.Unlock(item);
+            }
+        }
+    }
+
     protected static bool Marked (int challenge) {
         return UI.challengesController.container.transform.GetChild(challenge - 1).GetChild(1).gameObject.activeSelf;
     }

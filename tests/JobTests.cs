@@ -195,15 +195,7 @@ public class JobTests : GameTest {
         Assert.Contains(won, UI.shopController.GetItems(type));
         Assert.Same(won, new GameObject[] { UI.shopController.selectedBall, UI.shopController.selectedHoop, UI.shopController.selectedNet }[(int)type]);
 
-        foreach (GameObject item in UI.shopController.balls) {
-            UI.shopController.Unlock(item);
-        }
-        foreach (GameObject item in UI.shopController.hoops) {
-            UI.shopController.Unlock(item);
-        }
-        foreach (GameObject item in UI.shopController.nets) {
-            UI.shopController.Unlock(item);
-        }
+        UnlockAll();
         Run("call UIController PrizeToMenu", "call UIController MenuToPrize");
         Assert.True(UI.allUnlockedInfo.activeInHierarchy);
         Assert.False(UI.prize.gameObject.activeSelf);

@@ -154,11 +154,7 @@ public class RuleTests : GameTest {
         Assert.False(tab.GetChild(0).GetChild(0).gameObject.activeSelf);
         Assert.True(tab.GetChild(1).GetChild(0).gameObject.activeSelf);
 
-        foreach (GameObject[] items in new GameObject[][] { UI.shopController.balls, UI.shopController.hoops, UI.shopController.nets }) {
-            foreach (GameObject item in items) {
-                UI.shopController.Unlock(item);
-            }
-        }
+        UnlockAll();
         Run("call UIController ShopToMenu", "call UIController MenuToShop");
         Assert.False(tab.GetChild(1).GetChild(0).gameObject.activeSelf);
         Assert.Equal(1f, UI.shopController.GetUnlockedPercent());
