@@ -179,7 +179,6 @@ public class GameController : MonoBehaviour {
         Time.timeScale = 1.0f;
         player.cam.transform.localRotation = camRotation;
         player.reversedControls = false;
-        small = false;
 
         if (gameMode == GameMode.DEFAULT && score > Storage.bestScore) {
             Storage.Save("bestScore", score);
