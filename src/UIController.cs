@@ -380,8 +380,8 @@ public class UIController : MonoBehaviour {
                     challengeInfoText.text = string.Format("Survive for {0}" + effectsText, timeLimitString.Substring(timeLimitString.Length - 5));
                 }
             }
-            challengeInfoButtonUnlock.SetActive(false);
-            challengeInfoButtonGo.SetActive(true);
+            challengeInfoButtonUnlock.SetActive(type == InfoType.LOCKED_CHALLENGE);
+            challengeInfoButtonGo.SetActive(type == InfoType.UNLOCKED_CHALLENGE);
         } else if (type == InfoType.ALL_UNLOCKED) {
             infoObject = allUnlockedInfo;
         }

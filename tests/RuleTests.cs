@@ -101,6 +101,11 @@ public class RuleTests : GameTest {
             Run("click " + numbers[i]);
             Assert.Equal(expected[i], UI.challengeInfoText.text);
         }
+        Assert.True(UI.challengeInfoButtonGo.activeSelf);
+        Assert.False(UI.challengeInfoButtonUnlock.activeSelf);
+        Run("call UIController OpenInfo LOCKED_CHALLENGE");
+        Assert.True(UI.challengeInfoButtonUnlock.activeSelf);
+        Assert.False(UI.challengeInfoButtonGo.activeSelf);
     }
 
     [Fact]
