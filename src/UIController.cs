@@ -209,7 +209,7 @@ public class UIController : MonoBehaviour {
           prizeTimeNotificationContainer.SetActive(true);
         }
         // The menu badge shows only when a free launch is ready and some item is still locked.
-        prizeMachineAttention.gameObject.SetActive(shouldDisplayNormalButton && shopController.GetUnlockedPercent() < 1.0f);
+        prizeMachineAttention.SetActive(shouldDisplayNormalButton && shopController.GetUnlockedPercent() < 1.0f);
     }
 
     public void PrizeToMenu () {
@@ -370,7 +370,7 @@ public class UIController : MonoBehaviour {
                 }
             }
             if (challenge.goal.type == ChallengesController.ChallengeGoalType.SCORE) {
-                challengeInfoText.text = string.Format("Score {0}{1} points{2}" + effectsText, exactMatch ? "exactly \n" : string.Empty, challenge.goal.value, ((timeLimit ? "\n" + timeLimitString : string.Empty)));
+                challengeInfoText.text = string.Format("Score {0}{1} points{2}" + effectsText, exactMatch ? "exactly \n" : string.Empty, challenge.goal.value, timeLimit ? "\n" + timeLimitString : string.Empty);
             } else if (challenge.goal.type == ChallengesController.ChallengeGoalType.PERFECT_SCORE) {
                 challengeInfoText.text = string.Format("Make {0} perfects {1}{2}" + effectsText, challenge.goal.value, exactMatch ? "\nin a row" : string.Empty, timeLimit ? timeLimitString : string.Empty);
             } else if (challenge.goal.type == ChallengesController.ChallengeGoalType.SURVIVAL) {
@@ -555,7 +555,6 @@ public class UIController : MonoBehaviour {
     /// </summary>
     public void ShowUIElement (GameObject obj, float delay = 0) {
         Vector3 targetSize = obj.transform.localScale;
-        Vector3 targetRotation = obj.transform.rotation.eulerAngles;
         obj.transform.localScale = Vector3.one * 0.01f;
         obj.transform.DOScale(targetSize, 0.5f).SetEase(Ease.OutElastic).SetDelay(delay);
     }

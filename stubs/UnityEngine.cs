@@ -127,7 +127,6 @@ namespace UnityEngine {
         }
 
         public Transform transform { get; private set; }
-        public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return active; } }
         public bool activeInHierarchy {
             get { return active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
