@@ -405,25 +405,24 @@ public class UIController : MonoBehaviour {
 
     /// <summary>
     /// The candidate is swapped in only for the Apply call, and then the saved selection is put
-    /// back, so the trial look is shown without changing what is equipped. oldBall also holds the
-    /// hoop or the net.
+    /// back, so the trial look is shown without changing what is equipped.
     /// </summary>
     public void Try () {
-        GameObject oldBall = shopController.selectedBall;
+        GameObject oldSelection = shopController.selectedBall;
         if (shopController.tryCandidateType == ShopController.ItemType.BALL) {
             shopController.selectedBall = shopController.tryCandidate;
             GameController.instance.ApplyBall();
-            shopController.selectedBall = oldBall;
+            shopController.selectedBall = oldSelection;
         } else if (shopController.tryCandidateType == ShopController.ItemType.HOOP) {
-            oldBall = shopController.selectedHoop;
+            oldSelection = shopController.selectedHoop;
             shopController.selectedHoop = shopController.tryCandidate;
             GameController.instance.ApplyHoop();
-            shopController.selectedHoop = oldBall;
+            shopController.selectedHoop = oldSelection;
         } else if (shopController.tryCandidateType == ShopController.ItemType.NET) {
-            oldBall = shopController.selectedNet;
+            oldSelection = shopController.selectedNet;
             shopController.selectedNet = shopController.tryCandidate;
             GameController.instance.ApplyNet();
-            shopController.selectedNet = oldBall;
+            shopController.selectedNet = oldSelection;
         }
         // ResetGameover reapplies the real selection once this state becomes FINISHED.
         shopController.tryState = ShopController.TryAttemptState.STARTED;
